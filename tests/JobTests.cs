@@ -38,11 +38,168 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job1_ConnectsToTheHostAndPortAndReleasesTheSession()
+    public void Job1And4_ConnectsReadsTheServerDateAndReleasesTheSession()
     {
         KNmIausp client = Connect();
         Assert.InRange(client.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         client.Dispose();
         Assert.Throws<COMException>(() => client.BuscarFechaServidor());
+    }
+
+    // What the stand-in printed while the action ran: it logs each call it gets.
+    static string ServerLog(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
+    void RestartServer()
+    {
+        host.Abort();
+        host = AppServerService.Host(port);
+    }
+
+    [Fact]
+    public void Job2_LogsInAndReportsTheServersRefusal()
+    {
+        KNmIausp client = Connect(false);
+        object output;
+        string error;
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreto" }, out output, out error));
+        Assert.Equal("ana", ((object[])output)[0]);
+        Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "" }, out output, out error));
+        Assert.Contains("vacíos", error);
+    }
+
+    [Fact]
+    public void Job3_GenericSendsItsDataAndDBNullAsAnEmptyString()
+    {
+        KNmIausp client = Connect();
+        object output;
+        Assert.Equal(2, client.Generic(new object[] { "a", new object[] { 1, 2 } }, out output));
+        Assert.Equal(new object[] { "a", new object[] { 1, 2 } }, (object[])output);
+        Assert.Equal(1, client.Generic(DBNull.Value, out output));
+        Assert.Equal(new object[] { "" }, (object[])output);
+    }
+
+    [Fact]
+    public void Job5_ActualizarSalidasReachesTheServerWithTheCode()
+    {
+        KNmIausp client = Connect();
+        Assert.Contains("ActualizarSalidas(NM001)", ServerLog(() => client.ActualizarSalidas("NM001")));
+    }
+
+    [Fact]
+    public void Job6_BuscarPathProgramaArregloGivesAPathForEachProgram()
+    {
+        KNmIausp client = Connect();
+        object output;
+        client.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "p=1", "A", "ana", out output);
+        Assert.Equal(new object[] { "A/ana/NM001?p=1", "A/ana/NM002?p=1" }, (object[])output);
+    }
+
+    [Fact]
+    public void Job7_GenerarRMTGivesTheServersResult()
+    {
+        Assert.Equal(3, Connect().GenerarRMT(new object[] { "x", "y", "z" }));
+    }
+
+    [Fact]
+    public void Job8And9_EjecutarSQLSeesTheAssignedCompanyAndReportsErrors()
+    {
+        KNmIausp client = Connect();
+        client.AsignaEmpresa(new object[] { "EMP01" });
+        object output;
+        string error;
+        Assert.Equal(0, client.EjecutarSQL(new object[] { "SELECT 1" }, out output, out error));
+        Assert.Equal(new object[] { "EMP01", "SELECT 1" }, (object[])output);
+        Assert.Equal(1, client.EjecutarSQL(new object[] { "" }, out output, out error));
+        Assert.NotEmpty(error);
+    }
+
+    [Fact]
+    public void Job10And11_ProgresoAnswersForWhatProcesarStarted()
+    {
+        KNmIausp client = Connect();
+        object output;
+        string error;
+        Assert.Equal(0, client.procesar(new object[] { "NOMINA" }, out output, out error));
+        object id = ((object[])output)[0];
+        Assert.Equal(0, client.progreso(new object[] { id }, out output, out error));
+        Assert.Contains("NOMINA", (object[])output);
+    }
+
+    [Fact]
+    public void Job12_ASettingWrittenIsReadBack()
+    {
+        KNmIausp client = Connect();
+        object output;
+        string error;
+        client.LeerEscribirConfig(new object[] { "ruta", "/datos" }, out output, out error);
+        Assert.Equal(0, client.LeerEscribirConfig(new object[] { "ruta" }, out output, out error));
+        Assert.Equal(new object[] { "/datos" }, (object[])output);
+    }
+
+    [Fact]
+    public void Job13And14_ProviderWritesAreSeenByProviderReads()
+    {
+        KNmIausp client = Connect();
+        int errors, count = 0;
+        object owner = null, parameters = "";
+        Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("empleados", "fila1", 0, out errors, ref owner));
+        client.AS_Execute("empleados", "fila2", ref parameters, ref owner);
+        parameters = DBNull.Value;
+        Assert.Contains("empleados", (string)client.AS_GetProviderNames());
+        Assert.Equal(2, client.AS_GetParams("empleados", ref owner));
+
+        object records = null;
+        string log = ServerLog(() => records = client.AS_GetRecords("empleados", -1, out count, 0, null, ref parameters, ref owner));
+        Assert.Contains("AS_GetRecords(empleados, -1, , [])", log);
+        Assert.Equal(new object[] { "fila1", "fila2" }, (object[])records);
+        Assert.Equal(2, count);
+        Assert.Equal("", parameters);
+        parameters = "uno";
+        Assert.Equal(new object[] { "fila1" }, (object[])client.AS_GetRecords("empleados", 1, out count, 0, "SELECT", ref parameters, ref owner));
+        Assert.Equal("", parameters);
+
+        Assert.Equal("fila1", client.AS_RowRequest("empleados", "fila1", 0, ref owner));
+        Assert.Equal(new object[] { "" }, (object[])client.AS_DataRequest("empleados", DBNull.Value));
+        Assert.Equal(new object[] { "d" }, (object[])client.AS_DataRequest("empleados", new object[] { "d" }));
+    }
+
+    [Fact]
+    public void Job15_RetryingCallsReconnectAndReplayTheLogin()
+    {
+        KNmIausp client = Connect();
+        object owner = null, parameters = DBNull.Value, output;
+        int count;
+        string error;
+        RestartServer();
+        Assert.NotNull(client.AS_GetRecords("reconexion", -1, out count, 0, "", ref parameters, ref owner));
+        RestartServer();
+        Assert.Contains("reconexion", (string)client.AS_GetProviderNames());
+        RestartServer();
+        Assert.Equal(0, client.EjecutarSQL(new object[] { "SELECT 2" }, out output, out error));
+    }
+
+    [Fact]
+    public void Job16_FaultsAndLostConnectionsReachCom()
+    {
+        KNmIausp client = Connect(false);
+        COMException fault = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
+        Assert.Contains("Sesión no iniciada", fault.Message);
+
+        client = Connect();
+        host.Abort();
+        COMException lost = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
+        Assert.Contains("El tiempo de inactividad ha sido superado", lost.Message);
+        object output;
+        string error;
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreto" }, out output, out error));
+        Assert.Equal(0, output);
+        Assert.NotEmpty(error);
     }
 }

@@ -51,6 +51,7 @@ namespace AppServer
         static string Show(object value)
         {
             object[] array = value as object[];
+            if (value == null) { return "null"; }
             return array == null ? Convert.ToString(value) : "[" + string.Join(", ", array.Select(Show)) + "]";
         }
 
