@@ -223,8 +223,8 @@ namespace KNmIauspBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Any earlier channel is replaced without being closed; only the last one is released
-            // by Dispose.
+            // Any earlier channel, often faulted after a lost connection, is aborted before it is replaced.
+            if (com != null) { ((IClientChannel)com).Abort(); }
             com = new KactusDiscovery.ServiceWrapper<KNmIauspBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 
