@@ -541,9 +541,9 @@ namespace KNmIauspBD
             // never ran these are null.
             Set_Appserver(g_valueA, g_valueB);
 
-            // Login is replayed with the first caller's saved input; a result of 1 is treated as
-            // failure and its error text becomes the COMException message.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new COMException(g_Txterror); }
+            // Login is replayed with the first caller's saved input; a result of 1, or the output 0 of
+            // a lost connection, is treated as failure and its error text becomes the COMException message.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int) { throw new COMException(g_Txterror); }
         }
 
         public void Dispose()
