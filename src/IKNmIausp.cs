@@ -12,7 +12,7 @@ namespace KNmIauspBD
     [Guid("6A485FD1-95BE-4866-B413-D3F7733E0174")]
     public interface IKNmIausp
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// The input passed here is kept and replayed by the reconnect path, so it must stay valid
         /// for the whole session.

@@ -22,8 +22,8 @@ namespace KNmIauspBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KNmIausp()
         {
@@ -218,14 +218,14 @@ namespace KNmIauspBD
         }
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             // Any earlier channel, often faulted after a lost connection, is aborted before it is replaced.
             if (com != null) { ((IClientChannel)com).Abort(); }
-            com = new KactusDiscovery.ServiceWrapper<KNmIauspBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmIauspBD.ServiceReference.IAppServerWcf>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -539,7 +539,7 @@ namespace KNmIauspBD
         {
             // Reconnect rebuilds the channel from the saved endpoint values; if Set_Appserver
             // never ran these are null.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // Login is replayed with the first caller's saved input; a result of 1, or the output 0 of
             // a lost connection, is treated as failure and its error text becomes the COMException message.
