@@ -376,8 +376,7 @@ namespace KNmIauspBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int result = com.GenerarRMT(pData);
-                return result;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
