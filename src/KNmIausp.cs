@@ -61,10 +61,10 @@ namespace KNmIauspBD
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            if (CommandText == null) { CommandText = ""; };
+            if (CommandText == null) { CommandText = ""; }
             // DBNull cannot go through the object[] contract, so it is replaced by an empty string
             // and then wrapped below as a one-element array.
-            if (Params is DBNull) { Params = ""; };
+            if (Params is DBNull) { Params = ""; }
 
             object[] pParams;
 
@@ -231,7 +231,7 @@ namespace KNmIauspBD
         private void OnChannelFaulted(object sender, EventArgs e)
         {
         }
-        #region IKNmIauspBD Members
+        #region IKNmIausp Members
 
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
