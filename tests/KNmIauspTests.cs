@@ -8,12 +8,12 @@ using AppServer;
 using KNmIauspBD;
 using Xunit;
 
-public class JobTests : IDisposable
+public class KNmIauspTests : IDisposable
 {
     readonly int port;
     ServiceHost host;
 
-    public JobTests()
+    public KNmIauspTests()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -38,7 +38,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job1And4_ConnectsReadsTheServerDateAndReleasesTheSession()
+    public void ConnectsReadsTheServerDateAndReleasesTheSession()
     {
         KNmIausp client = Connect();
         Assert.InRange(client.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
@@ -63,7 +63,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job2_LogsInAndReportsTheServersRefusal()
+    public void LogsInAndReportsTheServersRefusal()
     {
         KNmIausp client = Connect(false);
         object output;
@@ -75,7 +75,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job3_GenericSendsItsDataAndDBNullAsAnEmptyString()
+    public void GenericSendsItsDataAndDBNullAsAnEmptyString()
     {
         KNmIausp client = Connect();
         object output;
@@ -86,14 +86,14 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job5_ActualizarSalidasReachesTheServerWithTheCode()
+    public void ActualizarSalidasReachesTheServerWithTheCode()
     {
         KNmIausp client = Connect();
         Assert.Contains("ActualizarSalidas(NM001)", ServerLog(() => client.ActualizarSalidas("NM001")));
     }
 
     [Fact]
-    public void Job6_BuscarPathProgramaArregloGivesAPathForEachProgram()
+    public void BuscarPathProgramaArregloGivesAPathForEachProgram()
     {
         KNmIausp client = Connect();
         object output;
@@ -102,13 +102,13 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job7_GenerarRMTGivesTheServersResult()
+    public void GenerarRMTGivesTheServersResult()
     {
         Assert.Equal(3, Connect().GenerarRMT(new object[] { "x", "y", "z" }));
     }
 
     [Fact]
-    public void Job8And9_EjecutarSQLSeesTheAssignedCompanyAndReportsErrors()
+    public void EjecutarSQLSeesTheAssignedCompanyAndReportsErrors()
     {
         KNmIausp client = Connect();
         client.AsignaEmpresa(new object[] { "EMP01" });
@@ -121,7 +121,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job10And11_ProgresoAnswersForWhatProcesarStarted()
+    public void ProgresoAnswersForWhatProcesarStarted()
     {
         KNmIausp client = Connect();
         object output;
@@ -133,7 +133,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job12_ASettingWrittenIsReadBack()
+    public void LeerEscribirConfigReadsBackASettingWritten()
     {
         KNmIausp client = Connect();
         object output;
@@ -144,7 +144,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job13And14_ProviderWritesAreSeenByProviderReads()
+    public void ProviderWritesAreSeenByProviderReads()
     {
         KNmIausp client = Connect();
         int errors, count = 0;
@@ -171,7 +171,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job15_RetryingCallsReconnectAndReplayTheLogin()
+    public void RetryingCallsReconnectAndReplayTheLogin()
     {
         KNmIausp client = Connect();
         object owner = null, parameters = DBNull.Value, output;
@@ -186,7 +186,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job16_FaultsAndLostConnectionsReachCom()
+    public void FaultsAndLostConnectionsReachCom()
     {
         KNmIausp client = Connect(false);
         COMException fault = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
